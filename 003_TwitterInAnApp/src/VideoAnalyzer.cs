@@ -1,0 +1,72 @@
+namespace TwitterInAnApp
+{
+    using CefSharp;
+    using OffScreenBrowser;
+    using System;
+    using System.Collections.Generic;
+    using System.Threading.Tasks;
+
+    public static class VideoAnalyzer
+    {
+        private static TwitterInAnApp _ownerForm;
+        public static Dictionary<string, string> TrackedVideoUrLs = new Dictionary<string, string>();
+        private static readonly Dictionary<string, Browser> TrackingQueue = new Dictionary<string, Browser>();
+
+        public static void Initialize(TwitterInAnApp owner)
+        {
+            _ownerForm = owner;
+        }
+
+        public static void Add(string tweetId, string videoUrl)
+        {
+            if (!TrackedVideoUrLs.ContainsKey(tweetId) && !TrackingQueue.ContainsKey(tweetId))
+            {
+                if ((videoUrl.Contains("t.co") || videoUrl.Contains(@"vine")) && Configuration.PreParseVideoURLs)
+                {
+                    TrackingQueue.Add(tweetId, new Browser(videoUrl, tweetId, GetVideoAnalysisResult));
+                }
+                else
+                {
+                    TrackedVideoUrLs.Add(tweetId, videoUrl);
+                }
+            }
+        }
+
+        private static async void GetVideoAnalysisResult(IWebBrowser sender, string key)
+        {
+            Task.Run(async () =>
+            {
+                VideoAnalysisResult curVideoResult = await VideoHandler.GetVideoUrl(sender);
+
+                if (curVideoResult.SourceWasFound)
+                {
+                    if (!TrackedVideoUrLs.ContainsKey(key))
+                    {
+                        TrackedVideoUrLs.Add(key, curVideoResult.VideoUrl);
+                    }
+
+                    TrackingQueue.Remove(key);
+                }
+            });
+        }
+
+        public static void Remove(string tweetId)
+        {
+            if (TrackingQueue.ContainsKey(tweetId))
+            {
+                TrackingQueue.Remove(tweetId);
+            }
+
+            if (TrackedVideoUrLs.ContainsKey(tweetId))
+            {
+                TrackedVideoUrLs.Remove(tweetId);
+            }
+        }
+
+        public class VideoAnalysisResult
+        {
+            internal bool SourceWasFound { get; set; }
+            internal string VideoUrl { get; set; }
+        }
+    }
+}
