@@ -13,6 +13,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
+namespace ConfigurationReader
+{
 public static class ConfigurationReader
 {
     /// <summary>
@@ -298,4 +300,5 @@ public static class ConfigurationReader
       iniFile.Flush();
     }
 
+}
 }

@@ -607,7 +607,7 @@ namespace TwitterInAnApp
         {
             ConfigurationReader.ConfigurationReader.Initialize("TwitterInAnApp"); // get the folder we're going to access configuration
 
-            if (File.Exists(string.Format("{0}\\settings.ini", string.Format(GetApplicationUserPath()))))
+            if (File.Exists(string.Format("{0}\\Settings.INI", string.Format(GetApplicationUserPath()))))
             {   // config exists
 
                 int.TryParse(ConfigurationReader.ConfigurationReader.GetSetting("Mentions", "SettingsVersion", "-1"), out _settingsVersion);

@@ -242,7 +242,7 @@ namespace TwitterInAnApp
 
             _logoBox					= new PictureBox()
 			{
-                Image					= System.Drawing.Image.FromFile(string.Format("{0}\\{1}", location.Directory, @"Images\TwitterLogoNewActivity.ico")), 
+                Image					= System.Drawing.Image.FromFile(System.IO.Path.Combine(location.DirectoryName, "Images", "TwitterLogoNewActivity.ico")), 
 				Size					= new System.Drawing.Size(24, 24),
 				SizeMode				= PictureBoxSizeMode.StretchImage,
 				Margin					= new Padding(5, 5, 0, 0)

@@ -73,7 +73,7 @@ namespace TwitterInAnApp
           {
             //  No esta en la dirección
 
-            string path = ConfigurationReader.GetAppSetting("ImagesWebUrl");
+            string path = ConfigurationReader.ConfigurationReader.GetAppSetting("ImagesWebUrl");
 
             // A relative name like img/a.png becomes the setting value, a slash, then img/a.png.
             imageLocation = string.Format("{0}/{1}", path, imageLocation);

@@ -8,6 +8,7 @@
  */
 using CefSharp;
 using HtmlAgilityPack;
+using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 using OffScreenBrowser;
 using System;
 using System.Collections.Generic;
@@ -257,7 +258,7 @@ namespace TwitterInAnApp
 					// The file name is the URL's last path segment with any query or colon suffix
 					// cut off. For /media/abc.jpg:large the steps give \media\abc.jpg:large, then
 					// abc.jpg:large, then abc.jpg; for /media/abc?format=jpg the result is abc.
-					string fileName = new Uri(imageUrl).PathAndQuery.Replace('/', Path.DirectorySeparatorChar);
+					string fileName = new Uri(imageUrl).PathAndQuery.Replace('/', '\\');
 					fileName = fileName.Substring(fileName.LastIndexOf("\\")).Replace("\\", "");
 
 					if (fileName.Contains("?"))
@@ -274,7 +275,7 @@ namespace TwitterInAnApp
 					string userProfilePath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
 					// The image is written to Pictures under the user profile folder, using only
 					// the derived name.
-					string newPath = $"{userProfilePath}\\Pictures\\{fileInfo.Name}";
+					string newPath = Path.Combine(userProfilePath, "Pictures", fileInfo.Name);
 
 					image.Save(newPath);
 
