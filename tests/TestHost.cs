@@ -26,6 +26,11 @@ public static class TestHost
         }
     }
 
+    public static string OutputFolder
+    {
+        get { return AppDomain.CurrentDomain.BaseDirectory; }
+    }
+
     public static string Home
     {
         get { return Environment.GetFolderPath(Environment.SpecialFolder.Personal); }
@@ -99,5 +104,82 @@ public static class TestHost
     public static object GetField(object instance, string name)
     {
         return instance.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(instance);
+    }
+
+    public static object Invoke(object instance, string method, params object[] arguments)
+    {
+        return instance.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(instance, arguments);
+    }
+}
+
+/// <summary>
+/// Serves the pages it is given, by path, at http://127.0.0.1:port/ until it is disposed.
+/// </summary>
+public sealed class LocalServer : IDisposable
+{
+    private readonly System.Net.HttpListener _listener = new System.Net.HttpListener();
+    private readonly Dictionary<string, byte[]> _pages = new Dictionary<string, byte[]>();
+
+    public LocalServer()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        Origin = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        _listener.Prefixes.Add(Origin + "/");
+        _listener.Start();
+        new Thread(Serve) { IsBackground = true }.Start();
+    }
+
+    public string Origin { get; private set; }
+
+    public void Set(string path, string text)
+    {
+        Set(path, System.Text.Encoding.UTF8.GetBytes(text));
+    }
+
+    public void Set(string path, byte[] body)
+    {
+        lock (_pages)
+        {
+            _pages[path] = body;
+        }
+    }
+
+    private void Serve()
+    {
+        while (true)
+        {
+            System.Net.HttpListenerContext context;
+            try
+            {
+                context = _listener.GetContext();
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            byte[] body;
+            lock (_pages)
+            {
+                _pages.TryGetValue(context.Request.Url.AbsolutePath, out body);
+            }
+            if (body == null)
+            {
+                context.Response.StatusCode = 404;
+            }
+            else
+            {
+                string extension = Path.GetExtension(context.Request.Url.AbsolutePath);
+                context.Response.ContentType = extension == ".png" ? "image/png" : extension == ".zip" ? "application/zip" : "text/html";
+                context.Response.OutputStream.Write(body, 0, body.Length);
+            }
+            context.Response.Close();
+        }
+    }
+
+    public void Dispose()
+    {
+        _listener.Close();
     }
 }

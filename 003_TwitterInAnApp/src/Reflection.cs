@@ -171,6 +171,7 @@ namespace TwitterInAnApp
         {
             MemberInfo valueProperty = null;
             object propertyInstance = null;
+            object ownerInstance = objectInstance;
             bool isFirst = false;
             bool result = false;
 
@@ -193,6 +194,7 @@ namespace TwitterInAnApp
                     valueProperty = valueMember;
                     if (propertyInstance != null)
                     {
+                        ownerInstance = propertyInstance;
                         propertyInstance = GetPropertyValue(valueProperty, propertyInstance);
                         if (valueMember.GetType().IsClass)
                         {
@@ -219,7 +221,7 @@ namespace TwitterInAnApp
             }
             if (valueProperty != null)
             {
-                result = SetPropertyValue(objectInstance, valueProperty, value);
+                result = SetPropertyValue(ownerInstance, valueProperty, value);
             }
 
             return result;

@@ -93,50 +93,54 @@ namespace CefSharp
 
 		public void LoadHtml(string html, string url)
 		{
-			int number = BeginLoad(url);
-			EndLoad(number, html);
+			Start(url, () => html);
 		}
 
 		public void Load(string url)
 		{
-			int number = BeginLoad(url);
 			var request = new Request { Url = url ?? string.Empty };
+			Start(url, () => Fetch(request));
+		}
+
+		/// <summary>
+		/// Begins a load apart, as Chromium does: the page, its address and IsLoading change through
+		/// the owner's thread, and a newer load or Stop supersedes this one.
+		/// </summary>
+		private void Start(string url, Func<string> read)
+		{
+			int number = ++_loadNumber;
 			Task.Run(() =>
 			{
+				_post(() =>
+				{
+					if (number == _loadNumber)
+					{
+						Address = url;
+						IsLoading = true;
+						IsBrowserInitialized = true;
+						_raise(new LoadingStateChangedEventArgs(true));
+					}
+				});
+
 				string source = string.Empty;
 				try
 				{
-					source = Fetch(request);
+					source = read();
 				}
 				catch (Exception) { }
-				EndLoad(number, source);
-			});
-		}
 
-		private int BeginLoad(string url)
-		{
-			IsBrowserInitialized = true;
-			int number = ++_loadNumber;
-			Address = url;
-			IsLoading = true;
-			_post(() => _raise(new LoadingStateChangedEventArgs(true)));
-			return number;
-		}
-
-		private void EndLoad(int number, string source)
-		{
-			_post(() =>
-			{
-				if (number != _loadNumber)
+				_post(() =>
 				{
-					return;
-				}
-				if (source != null)
-				{
-					_source = source;
-				}
-				IsLoading = false;
-				_raise(new LoadingStateChangedEventArgs(false));
+					if (number == _loadNumber)
+					{
+						if (source != null)
+						{
+							_source = source;
+						}
+						IsLoading = false;
+						_raise(new LoadingStateChangedEventArgs(false));
+					}
+				});
 			});
 		}
 
@@ -187,7 +191,7 @@ namespace CefSharp
 			using (var client = new WebClient())
 			{
 				byte[] data = client.DownloadData(address);
-				string contentType = client.ResponseHeaders == null ? null : client.ResponseHeaders[HttpResponseHeader.ContentType];
+				string contentType = client.ResponseHeaders == null ? null : client.ResponseHeaders["Content-Type"];
 				string disposition = client.ResponseHeaders == null ? null : client.ResponseHeaders["Content-Disposition"];
 
 				if ((disposition != null && disposition.Contains("attachment")) || !IsText(contentType, uri))

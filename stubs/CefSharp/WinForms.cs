@@ -13,6 +13,7 @@ namespace CefSharp.WinForms
 	{
 		private readonly BrowserCore _core;
 		private string _initialAddress;
+		private bool _browserCreated;
 
 		public ChromiumWebBrowser(string address)
 		{
@@ -49,7 +50,7 @@ namespace CefSharp.WinForms
 
 		public void Load(string url)
 		{
-			if (IsHandleCreated)
+			if (_browserCreated)
 			{
 				_core.Load(url);
 			}
@@ -77,8 +78,9 @@ namespace CefSharp.WinForms
 		protected override void OnHandleCreated(EventArgs e)
 		{
 			base.OnHandleCreated(e);
-			if (!_core.IsBrowserInitialized)
+			if (!_browserCreated)
 			{
+				_browserCreated = true;
 				_core.Load(_initialAddress);
 			}
 		}
