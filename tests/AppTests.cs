@@ -288,7 +288,6 @@ public class AppTests
             server.Set("/version.txt", "99.0.0.0\r\n" + server.Origin + "/releases/twitterinanapp_99_0_0_0.zip");
             string extracted = Path.Combine(TestHost.Home, "Downloads", "twitterinanapp_99_0_0_0", "readme.txt");
             Directory.CreateDirectory(Path.Combine(TestHost.Home, "Downloads"));
-            File.Delete(extracted);
 
             var form = Start(server, "[Options]\r\nEnableCloseToTray=False\r\n[AppSettings]\r\nVersionCheckUrl=" + server.Origin + "/version.txt\r\n");
             var link = (ToolStripLabel)TestHost.GetField(form, "lblNewVersion");

@@ -86,7 +86,6 @@ public class MenuHandlerTests
         Configuration.ShowMenuConfirmations = false;
         string pictures = Path.Combine(TestHost.Home, "Pictures");
         Directory.CreateDirectory(pictures);
-        File.Delete(Path.Combine(pictures, "photo.png"));
 
         using (var server = new LocalServer())
         using (var stream = new MemoryStream())

@@ -33,7 +33,6 @@ public class NavigationTests
     {
         TestHost.ResetSettings();
         string target = Path.Combine(TestHost.Home, "Downloads", "report.zip");
-        File.Delete(target);
 
         using (var server = new LocalServer())
         {

@@ -11,8 +11,8 @@ using TwitterInAnApp;
 
 /// <summary>
 /// Makes the test process look like the program's own: the test assembly, built next to Images and
-/// libGdi32.so, becomes the entry assembly (Mono sets it on the first ExecuteAssembly), and each test
-/// starts from an empty settings folder in the test home that test.runsettings gives.
+/// libGdi32.so, becomes the entry assembly (Mono sets it on the first ExecuteAssembly); a run starts
+/// from an empty test home (test.runsettings gives it) and each test from an empty settings folder.
 /// </summary>
 public static class TestHost
 {
@@ -20,6 +20,13 @@ public static class TestHost
 
     static TestHost()
     {
+        // A run starts from an empty test home; the guard keeps any other home untouched
+        if (Home.Contains("twitterinanapp-test-home") && Directory.Exists(Home))
+        {
+            Directory.Delete(Home, true);
+        }
+        Directory.CreateDirectory(Home);
+
         if (Assembly.GetEntryAssembly() == null)
         {
             AppDomain.CurrentDomain.ExecuteAssembly(typeof(TestHost).Assembly.Location);
