@@ -44,10 +44,15 @@ public class AppTests
     /// </summary>
     private static void Stop(MainForm form)
     {
-        ((Timer)TestHost.GetField(form, "_UIHandlingTimer")).Stop();
+        StopHeartbeat(form);
         TestHost.Invoke(form, "CloseApp");
         form.Dispose();
         Environment.SetEnvironmentVariable("CEFSHARP_STUB_ORIGIN", null);
+    }
+
+    private static void StopHeartbeat(MainForm form)
+    {
+        ((Timer)TestHost.GetField(form, "_UIHandlingTimer")).Stop();
     }
 
     private static string Source(ChromiumWebBrowser browser)
@@ -227,9 +232,10 @@ public class AppTests
             Assert.False(form.IsDisposed);
             ((ToolStripMenuItem)TestHost.GetField(form, "mnuShow")).PerformClick();
             Assert.True(form.Visible);
+            StopHeartbeat(form);
             ((ToolStripMenuItem)TestHost.GetField(form, "mnuExit")).PerformClick();
             Assert.True(TestHost.WaitFor(() => form.IsDisposed));
-            Stop(form);
+            Environment.SetEnvironmentVariable("CEFSHARP_STUB_ORIGIN", null);
         }
     }
 

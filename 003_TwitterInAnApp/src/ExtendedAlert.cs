@@ -26,7 +26,6 @@ namespace TwitterInAnApp
 		private Form _parentWindow = null;
 		private ChromiumWebBrowser _notificationBrowser = null;
 		private string _styleSheets = string.Empty;
-		private Transition _currentAnimation = null;
 		private bool _isInitialized = false;
 		private Label lblTitle;
 		private Panel panBrowser;
@@ -163,30 +162,23 @@ namespace TwitterInAnApp
 		{
 			Rectangle workingArea = Screen.FromControl(_parentWindow).WorkingArea;
 
-			_currentAnimation = new Transition(new TransitionType_Acceleration(1000));
-			_currentAnimation.add(this, "Top", workingArea.Bottom - Height);
-			_currentAnimation.run();
+			var animation = new Transition(new TransitionType_Acceleration(1000));
+			animation.add(this, "Top", workingArea.Bottom - Height);
+			animation.run();
 		}
 
 		public void AnimateOut()
 		{
-			if (_parentWindow == null)
-			{
-				Hide();
-				return;
-			}
-
 			Rectangle workingArea = Screen.FromControl(_parentWindow).WorkingArea;
 
-			_currentAnimation = new Transition(new TransitionType_Acceleration(1000));
-			_currentAnimation.TransitionCompletedEvent += AnimationOutComplete;
-			_currentAnimation.add(this, "Top", workingArea.Bottom + Height);
-			_currentAnimation.run();
+			var animation = new Transition(new TransitionType_Acceleration(1000));
+			animation.TransitionCompletedEvent += AnimationOutComplete;
+			animation.add(this, "Top", workingArea.Bottom + Height);
+			animation.run();
 		}
 
 		private void AnimationOutComplete(object sender, Transition.Args args)
 		{
-			_currentAnimation = null;
 			Hide();
 		}
 
