@@ -200,6 +200,29 @@ public class AppTests
     }
 
     [Fact]
+    public void APendingFlashDoesNotStopTheAutoPurge()
+    {
+        using (var server = new LocalServer())
+        {
+            string plainColumnOfOne = "<article data-key='k3'></article><article data-key='k2'></article>";
+            server.Set("/tweetdeck.twitter.com/", string.Format(Timeline.Replace(plainColumnOfOne, ""), Article("mention_1")));
+            var form = Start(server, "[Options]\r\nEnableCloseToTray=False\r\nFlashOnMention=True\r\nAutoPurgeOnStartup=True\r\nAutoPurgeTweets=1\r\n");
+            Assert.True(TestHost.WaitFor(() => Reader.GetSetting("TimeStamps", "Notifications_@me") == "mention_1", 8000));
+            form.Hide();
+
+            var scripts = TestHost.CaptureScripts(() =>
+            {
+                server.Set("/tweetdeck.twitter.com/", string.Format(Timeline, Article("mention_2") + Article("mention_1")));
+                ((ChromiumWebBrowser)TestHost.GetField(form, "_twitterBrowser")).Reload();
+                Assert.True(TestHost.WaitFor(() => (bool)TestHost.GetField(form, "_doFlash"), 12000));
+            });
+            Stop(form);
+
+            Assert.Contains(scripts, script => script.Contains("$.each(['k1', 'k2'], function()"));
+        }
+    }
+
+    [Fact]
     public void OptionsSavedFromTheToolbarAreAppliedAndTheTrayMenuShowsAndExits()
     {
         using (var server = new LocalServer())

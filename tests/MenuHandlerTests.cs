@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using CefSharp;
 using TwitterInAnApp;
@@ -99,6 +101,22 @@ public class MenuHandlerTests
         using (var saved = Image.FromFile(Path.Combine(pictures, "photo.png")))
         {
             Assert.Equal(new Size(6, 4), saved.Size);
+        }
+    }
+
+    [Fact]
+    public void ImagesFromOneServerLoadOneAfterAnother()
+    {
+        using (var server = new LocalServer())
+        using (var stream = new MemoryStream())
+        {
+            new Bitmap(3, 2).Save(stream, ImageFormat.Png);
+            server.Set("/media/photo.png", stream.ToArray());
+
+            var loads = Task.Run(() => Enumerable.Range(0, 3).Select(_ => Images.LoadImage(server.Origin + "/media/photo.png")).ToList());
+
+            Assert.True(loads.Wait(10000));
+            Assert.All(loads.Result, image => Assert.Equal(new Size(3, 2), image.Size));
         }
     }
 }

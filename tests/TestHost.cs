@@ -179,6 +179,7 @@ public sealed class LocalServer : IDisposable
             {
                 string extension = Path.GetExtension(context.Request.Url.AbsolutePath);
                 context.Response.ContentType = extension == ".png" ? "image/png" : extension == ".zip" ? "application/zip" : "text/html";
+                context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);
             }
             context.Response.Close();

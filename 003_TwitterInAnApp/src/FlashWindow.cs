@@ -1,6 +1,6 @@
 /*
  * Flashes a form's caption and taskbar button until the form comes to the front, through user32's
- * FlashWindowEx.
+ * FlashWindowEx. Where that entry point is missing, as under Mono, it returns false.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -37,7 +37,15 @@ namespace TwitterInAnApp
 			info.uCount = uint.MaxValue;
 			info.dwTimeout = 0;
 
-			return FlashWindowEx(ref info);
+			try
+			{
+				return FlashWindowEx(ref info);
+			}
+			catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+			{
+				// No FlashWindowEx here (Mono binds user32 to its own library): nothing flashes
+				return false;
+			}
 		}
 	}
 }

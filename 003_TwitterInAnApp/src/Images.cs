@@ -83,8 +83,7 @@ namespace TwitterInAnApp
           try
           {
             WebClient wc = new WebClient();
-            Stream imageStream = wc.OpenRead(imageLocation);
-            appImage = System.Drawing.Image.FromStream(imageStream);
+            appImage = System.Drawing.Image.FromStream(new MemoryStream(wc.DownloadData(imageLocation)));
           }
           catch (Exception e)
           {
