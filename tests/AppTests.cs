@@ -204,8 +204,8 @@ public class AppTests
     {
         using (var server = new LocalServer())
         {
-            string plainColumnOfOne = "<article data-key='k3'></article><article data-key='k2'></article>";
-            server.Set("/tweetdeck.twitter.com/", string.Format(Timeline.Replace(plainColumnOfOne, ""), Article("mention_1")));
+            string twoOlderPlainTweets = "<article data-key='k3'></article><article data-key='k2'></article>";
+            server.Set("/tweetdeck.twitter.com/", string.Format(Timeline.Replace(twoOlderPlainTweets, ""), Article("mention_1")));
             var form = Start(server, "[Options]\r\nEnableCloseToTray=False\r\nFlashOnMention=True\r\nAutoPurgeOnStartup=True\r\nAutoPurgeTweets=1\r\n");
             Assert.True(TestHost.WaitFor(() => Reader.GetSetting("TimeStamps", "Notifications_@me") == "mention_1", 8000));
             form.Hide();
