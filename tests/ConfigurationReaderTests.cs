@@ -54,6 +54,18 @@ public class ConfigurationReaderTests
     }
 
     [Fact]
+    public void ConfiguredConnectionsSkipLinesWithoutANameAndFindTheServerUnderItsUsualSpellings()
+    {
+        TestHost.ResetSettings("[Connection Strings]\r\n; reporting servers\r\n" +
+            "warehouse=Data Source=db02;Initial Catalog=Stock\r\nreports=Server = db03 ;Database=Reports\r\n");
+
+        var connections = Reader.GetConfiguredConnections();
+
+        Assert.Equal(new[] { "warehouse", "reports" }, connections.Take(2).Select(item => item.ConnectionName));
+        Assert.Equal(new[] { "db02", "db03" }, connections.Take(2).Select(item => item.ServerName));
+    }
+
+    [Fact]
     public void SavedSettingsAreReadBackAndTheOtherKeysStay()
     {
         TestHost.ResetSettings(Ini);

@@ -56,17 +56,17 @@ public static class ConfigurationReader
             {
               string conStr = ConnectionString.ConnectionString;
               // Splits into name=value pairs and takes the value of the first pair whose name is
-              // "server" or "datasource", compared in lower case; for example
-              // "Server=db01;Database=Sales" yields "db01".
+              // "server" or "datasource", compared in lower case with spaces ignored; for example
+              // "Server=db01;Database=Sales" and "Data Source = db01" yield "db01".
               foreach ( string item in conStr.Split(';'))
               {
                 string[] definitionArray = item.Split('=');
-                if (definitionArray[definitionArray.GetLowerBound(0)].ToLower() == "server" ||
-                  definitionArray[definitionArray.GetLowerBound(0)].ToLower() == "datasource")
+                string definitionName = definitionArray[definitionArray.GetLowerBound(0)].Replace(" ", string.Empty).ToLower();
+                if (definitionName == "server" || definitionName == "datasource")
                 {
-                  // The last element is taken as the value, so a pair such as "server=a=b" yields
-                  // "b".
-                  _serverName = definitionArray[definitionArray.GetUpperBound(0)];
+                  // The last element is taken as the value, trimmed, so a pair such as "server=a=b"
+                  // yields "b".
+                  _serverName = definitionArray[definitionArray.GetUpperBound(0)].Trim();
                   break;
                 }
 
@@ -98,7 +98,7 @@ public static class ConfigurationReader
       List<ConfiguredConnectionString> configurationList = new List<ConfiguredConnectionString>();
 
       List<IniSetting> iniSettings = getSettingsFromIniSection("Connection Strings");
-      foreach(IniSetting setting in iniSettings)
+      foreach(IniSetting setting in iniSettings.Where(item => item.SettingKey != null))
       {
         if (configurationList.FirstOrDefault(item => item.ConnectionName.ToLower() == setting.SettingKey.ToLower()) == null)
         {
