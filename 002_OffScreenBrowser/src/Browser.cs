@@ -9,6 +9,7 @@ namespace OffScreenBrowser
     public class Browser
     {
         private IWebBrowser _browser;
+        private RequestContext _requestContext;
         private string _browserKey;
         private Timer _lifespanTimer;
     
@@ -43,7 +44,7 @@ namespace OffScreenBrowser
             Task.Run(() => this.LoadUrl(offscreenUrl));
         }
 
-        // lifespan
+        // lifespan: at its end the browser and its request context are released
         private void _lifespanTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             _lifespanTimer.Stop();
@@ -51,6 +52,8 @@ namespace OffScreenBrowser
             {
                 OnTimeout(this);
             }
+            _browser.Dispose();
+            _requestContext.Dispose();
         }
 
         private async void LoadUrl(string offscreenUrl)
@@ -58,9 +61,9 @@ namespace OffScreenBrowser
             var browserSettings = new BrowserSettings();
             browserSettings.WindowlessFrameRate = 1;
             var requestContextSettings = new RequestContextSettings();
-            var requestContext = new RequestContext(requestContextSettings);
+            _requestContext = new RequestContext(requestContextSettings);
             
-            _browser = new ChromiumWebBrowser(offscreenUrl, browserSettings, requestContext, true);
+            _browser = new ChromiumWebBrowser(offscreenUrl, browserSettings, _requestContext, true);
             _browser.LoadingStateChanged += BrowserOnLoadingStateChanged;
         }
         

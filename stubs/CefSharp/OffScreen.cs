@@ -51,5 +51,13 @@ namespace CefSharp.OffScreen
 		{
 			return _core.MainFrame;
 		}
+
+		/// <summary>
+		/// Ends the browser: a load still under way is dropped.
+		/// </summary>
+		public void Dispose()
+		{
+			_core.Stop();
+		}
 	}
 }

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace CefSharp
 {
-	public interface IWebBrowser
+	public interface IWebBrowser : IDisposable
 	{
 		event EventHandler<LoadingStateChangedEventArgs> LoadingStateChanged;
 		string Address { get; }
@@ -157,9 +157,11 @@ namespace CefSharp
 
 	public class RequestContextSettings { }
 
-	public class RequestContext
+	public class RequestContext : IDisposable
 	{
 		public RequestContext(RequestContextSettings settings) { }
+
+		public void Dispose() { }
 	}
 
 	public enum CefState { Default, Enabled, Disabled }
