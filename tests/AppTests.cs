@@ -309,9 +309,12 @@ public class AppTests
         {
             using (var writer = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(zip) { IsStreamOwner = false })
             {
-                writer.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry("readme.txt"));
                 byte[] text = System.Text.Encoding.UTF8.GetBytes("new version");
-                writer.Write(text, 0, text.Length);
+                foreach (string entry in new[] { "docs/notes.txt", "readme.txt" })
+                {
+                    writer.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry(entry));
+                    writer.Write(text, 0, text.Length);
+                }
             }
             server.Set("/releases/twitterinanapp_99_0_0_0.zip", zip.ToArray());
             server.Set("/version.txt", "99.0.0.0\r\n" + server.Origin + "/releases/twitterinanapp_99_0_0_0.zip");
@@ -326,6 +329,7 @@ public class AppTests
 
             Assert.True(TestHost.WaitFor(() => File.Exists(extracted)));
             Assert.Equal("new version", File.ReadAllText(extracted));
+            Assert.Equal("new version", File.ReadAllText(Path.Combine(Path.GetDirectoryName(extracted), "docs", "notes.txt")));
             Stop(form);
         }
     }

@@ -24,6 +24,18 @@ public class ColumnAnalyzerTests
     }
 
     [Fact]
+    public void AnArticleWithoutAKeyIsPassedOverAndTheOthersArePurged()
+    {
+        Configuration.AutoPurgeTweets = 3;
+        var browser = new HiddenBrowser("", null, null, false);
+        string page = "<section class='js-column'><h1 class='column-title'>Home</h1>" + Articles(5) + "<article></article></section>";
+
+        var script = Assert.Single(TestHost.CaptureScripts(() => ColumnAnalyzer.PurgeTwitterContent(browser, page)));
+
+        Assert.Contains("$.each(['k1', 'k2'], function()", script);
+    }
+
+    [Fact]
     public void MessageAndDetailColumnsAreLeftAlone()
     {
         Configuration.AutoPurgeTweets = 3;

@@ -83,6 +83,33 @@ public class HelperTests
     }
 
     [Fact]
+    public void ReflectionCreatesAMissingOwnerOnADottedPathAndClearsAnObjectMember()
+    {
+        var customer = new Customer();
+
+        Assert.True(Reflection.SetPropertyValue("Company.Name", customer, "New"));
+        Assert.Equal("New", customer.Company.Name);
+
+        Assert.True(Reflection.SetPropertyValue("Company", customer, null));
+        Assert.Null(customer.Company);
+    }
+
+    public class Overloads
+    {
+        public void Run() { }
+        public void Send(int to, int after) { }
+        public void Send(string from, string before) { }
+    }
+
+    [Fact]
+    public void ReflectionGetMethodMatchesAllTheParameterNamesOfOneMethod()
+    {
+        Assert.Equal("Run", Reflection.GetMethod(typeof(Overloads), "run").Name);
+        Assert.Equal("before", Reflection.GetMethod(typeof(Overloads), "Send", "from", "before").GetParameters()[1].Name);
+        Assert.Null(Reflection.GetMethod(typeof(Overloads), "Send", "to", "from"));
+    }
+
+    [Fact]
     public void ACloneableListCloneIsASeparateListWithTheSameItems()
     {
         var item = new object();

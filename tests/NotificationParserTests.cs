@@ -90,4 +90,33 @@ public class NotificationParserTests
         Assert.Equal(Method.Facebook, notification.Source);
         Assert.Equal("k2", notification.DataKey);
     }
+
+    [Fact]
+    public void ATimeElementWithoutItsTimeDoesNotStopTheCheck()
+    {
+        TestHost.ResetSettings();
+        bool startup = true;
+        string untimed = "<article data-key='{0}' data-store='1' data-dedupekey='{0}'><time></time></article>";
+        string stream = "<html><body><div class='storystream'>{0}</div></body></html>";
+        Parse(Column("column-type-interactions", "Notifications", "", string.Format(untimed, "mention_1")));
+        NotificationParser.HasNewFacebookNotifications(string.Format(stream, string.Format(untimed, "k1")), ref startup);
+
+        Assert.True(Parse(Column("column-type-interactions", "Notifications", "", string.Format(untimed, "mention_2"), string.Format(untimed, "mention_1"))));
+        Assert.True(NotificationParser.HasNewFacebookNotifications(string.Format(stream, string.Format(untimed, "k2") + string.Format(untimed, "k1")), ref startup));
+        Assert.Equal(new[] { Method.Mention, Method.Facebook }, NotificationParser.Notifications.Select(item => item.Source).ToArray());
+    }
+
+    [Fact]
+    public void EachFacebookStoryStreamKeepsItsOwnLastStory()
+    {
+        TestHost.ResetSettings();
+        bool startup = true;
+        string story = "<article data-store='1' data-dedupekey='{0}'></article>";
+        string page = "<html><body><div class='storystream'>" + string.Format(story, "a1") + "</div><div class='storystream'>" + string.Format(story, "b1") + "</div></body></html>";
+
+        NotificationParser.HasNewFacebookNotifications(page, ref startup);
+
+        Assert.False(NotificationParser.HasNewFacebookNotifications(page, ref startup));
+        Assert.Empty(NotificationParser.Notifications);
+    }
 }

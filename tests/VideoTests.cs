@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using CefSharp;
 using TwitterInAnApp;
 using Xunit;
@@ -80,6 +82,23 @@ public class VideoTests
                 Environment.SetEnvironmentVariable("CEFSHARP_STUB_ORIGIN", null);
             }
         }
+    }
+
+    [Fact]
+    public void VideosTrackedFromTwoThreadsAtOnceAreAllKept()
+    {
+        var keys = Enumerable.Range(0, 40000).Select(index => "tweet-" + index).ToArray();
+        var trackers = new[] { keys.Take(20000), keys.Skip(20000) }.Select(part => Task.Run(() =>
+        {
+            foreach (string key in part)
+            {
+                VideoAnalyzer.Add(key, "https://video.twimg.com/clip.mp4");
+            }
+        })).ToArray();
+
+        Assert.True(Task.WaitAll(trackers, 10000));
+        Assert.Equal(keys.Length, keys.Count(VideoAnalyzer.TrackedVideoUrLs.ContainsKey));
+        Array.ForEach(keys, VideoAnalyzer.Remove);
     }
 
     [Fact]

@@ -582,6 +582,7 @@ namespace TwitterInAnApp
                     if (mpPlayerKeys != null)
                     {
                         _installedMPVersion = (string)mpPlayerKeys.GetValue("PlayerVersion");
+                        mpPlayerKeys.Close();
                     }
                     else
                     {   // empty string for required media player version
@@ -660,6 +661,7 @@ namespace TwitterInAnApp
             }
             else
             {   // config dosent exist
+                _settingsVersion = 1;
                 SaveConfiguration(); // new config with default options.
             }
         }

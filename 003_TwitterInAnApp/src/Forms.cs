@@ -148,8 +148,8 @@ namespace TwitterInAnApp
 				var screenWidth = currentScreen.WorkingArea.Width;
 				var screenHeight = currentScreen.WorkingArea.Height;
 
-				this.Top = screenHeight;
-				this.Left = screenWidth - this.Width - 20;
+				this.Top = currentScreen.WorkingArea.Top + screenHeight;
+				this.Left = currentScreen.WorkingArea.Left + screenWidth - this.Width - 20;
 
                 TopMost = true;
 			}
@@ -183,7 +183,7 @@ namespace TwitterInAnApp
 
 			_currentAnimation = new Transitions.Transition(new Transitions.TransitionType_Acceleration(1000));
 			_currentAnimation.TransitionCompletedEvent	+= (AnimationInComplete);
-			_currentAnimation.add(this, "Top", screenHeight - this.Height);
+			_currentAnimation.add(this, "Top", currentScreen.WorkingArea.Top + screenHeight - this.Height);
 			_currentAnimation.run();
 		}
 
@@ -197,7 +197,7 @@ namespace TwitterInAnApp
 
 			_currentAnimation = new Transitions.Transition(new Transitions.TransitionType_Acceleration(1000));
 			_currentAnimation.TransitionCompletedEvent	+= (AnimationOutComplete);
-			_currentAnimation.add(this, "Top", (screenHeight + this.Height));
+			_currentAnimation.add(this, "Top", (currentScreen.WorkingArea.Top + screenHeight + this.Height));
 			_currentAnimation.run();
 		}
 
@@ -485,7 +485,7 @@ namespace TwitterInAnApp
 						{
 							HtmlAgilityPack.HtmlAttribute tweetKeyAttribute = tweetNode.Attributes["data-key"];
 
-							if (!string.IsNullOrEmpty(tweetKeyAttribute.Value))
+							if (tweetKeyAttribute != null && !string.IsNullOrEmpty(tweetKeyAttribute.Value))
 							{
 								OldKeys.Add(tweetKeyAttribute.Value);
 							}

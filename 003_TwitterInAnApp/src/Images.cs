@@ -82,8 +82,10 @@ namespace TwitterInAnApp
           // Any download or decode error is swallowed and leaves appImage null.
           try
           {
-            WebClient wc = new WebClient();
-            appImage = System.Drawing.Image.FromStream(new MemoryStream(wc.DownloadData(imageLocation)));
+            using (WebClient wc = new WebClient())
+            {
+              appImage = System.Drawing.Image.FromStream(new MemoryStream(wc.DownloadData(imageLocation)));
+            }
           }
           catch (Exception e)
           {

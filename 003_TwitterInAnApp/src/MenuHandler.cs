@@ -139,7 +139,7 @@ namespace TwitterInAnApp
 					break;
 
 				case (CefMenuCommand)SaveImage:
-					SaveImageFromUrl(parameters.SourceUrl);
+					SaveImageFromUrl(parameters.SourceUrl)?.Dispose();
 					break;
 
 				case (CefMenuCommand)CopyImage:

@@ -123,7 +123,7 @@ namespace TwitterInAnApp
                 startupCheck = false;
                 foreach (HtmlNode columnSection in columnSections)
                 {
-                    _notifications.AddRange(GetFacebookContainerNotifications(columnSection, testNotifications));
+                    _notifications.AddRange(GetFacebookContainerNotifications(columnSection, columnSections.IndexOf(columnSection), testNotifications));
                 }
             }
 
@@ -215,7 +215,7 @@ namespace TwitterInAnApp
 
                     if (timeNode != null)
                     {
-                        long.TryParse(timeNode.Attributes["data-time"].Value, out timeStamp);
+                        long.TryParse(timeNode.GetAttributeValue("data-time", string.Empty), out timeStamp);
                     }
                     else
                     {
@@ -287,12 +287,13 @@ namespace TwitterInAnApp
             return retVal;
         }
 
-        private static List<Notification> GetFacebookContainerNotifications(HtmlNode facebookBaseSectionNode,
+        private static List<Notification> GetFacebookContainerNotifications(HtmlNode facebookBaseSectionNode, int sectionIndex,
             bool forTestNotifications = false)
         {
             var retVal = new List<Notification>();
 
-            string lastDataKeyId = "Facebook";
+            // Each story stream keeps its own last key: the first under "Facebook", the next ones numbered
+            string lastDataKeyId = sectionIndex == 0 ? "Facebook" : string.Format("Facebook_{0}", sectionIndex);
             string lastDataKeyString = string.Empty;
 
             lastDataKeyString = Configuration.NotificationsTracker.GetLastDataKey(lastDataKeyId);
@@ -317,7 +318,7 @@ namespace TwitterInAnApp
 
                 if (timeNode != null)
                 {
-                    long.TryParse(timeNode.Attributes["data-time"].Value, out timeStamp);
+                    long.TryParse(timeNode.GetAttributeValue("data-time", string.Empty), out timeStamp);
                 }
                 else
                 {

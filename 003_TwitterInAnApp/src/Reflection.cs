@@ -202,7 +202,10 @@ namespace TwitterInAnApp
                             {
                                 Type valueMemberType = valueMember is FieldInfo ? ((FieldInfo)valueMember).FieldType : ((PropertyInfo)valueMember).PropertyType;
                                 if (valueMemberType.GetConstructor(Type.EmptyTypes) != null)
+                                {
                                     propertyInstance = Activator.CreateInstance(valueMemberType);
+                                    SetPropertyValue(ownerInstance, valueMember, propertyInstance);
+                                }
                             }
 
                             if (valueMember is FieldInfo)
@@ -255,7 +258,7 @@ namespace TwitterInAnApp
                 else if (type == typeof(Nullable<DateTime>))
                     returnValue = null;
                 else
-                    returnValue = 0;
+                    returnValue = null;
             }
             return returnValue;
         }
@@ -465,18 +468,19 @@ namespace TwitterInAnApp
 
                     if (parmNamesLength == parmCount)
                     {
+                        matchCount = 0;
+
                         foreach (ParameterInfo parmInfo in method.GetParameters())
                         {
                             if (parameterNames.Count(param => param.ToLower() == parmInfo.Name.ToLower()) > 0)
                             {
                                 matchCount++;
                             }
+                        }
 
-                            if (matchCount == parmNamesLength)
-                            {
-                                result = method;
-                                break;  // exit inner
-                            }
+                        if (matchCount == parmNamesLength)
+                        {
+                            result = method;
                         }
                     }
 

@@ -85,7 +85,7 @@ namespace TwitterInAnApp {
                     list.Add(child);
 
                 if (scanChildControls)
-                    list.AddRange(GetControlsRecursive(child, false, controlType));
+                    list.AddRange(GetControlsRecursive(child, scanChildControls, controlType));
             }
 
             return list;
@@ -139,6 +139,7 @@ namespace TwitterInAnApp {
 
             e.Graphics.FillRectangle(BackgroundColor, ItemBorder);
             e.Graphics.DrawRectangle(Pens.Silver, ItemBorder);
+            BackgroundColor.Dispose();
         }
     }
 }

@@ -326,9 +326,16 @@ namespace TwitterInAnApp
 
 		void _facebookBrowser_LoadingStateChanged (object sender, LoadingStateChangedEventArgs e)
 		{
-			AfterFacebookDocumentLoaded();
+			if (InvokeRequired)
+			{
+				BeginInvoke(new EventHandler<LoadingStateChangedEventArgs>(_facebookBrowser_LoadingStateChanged), sender, e);
+			}
+			else
+			{
+				AfterFacebookDocumentLoaded();
 
-			UpdateUI();
+				UpdateUI();
+			}
 		}
 
 		private void TwitterInAnApp_Load (object sender, EventArgs e)
@@ -1586,6 +1593,8 @@ namespace TwitterInAnApp
 
 		private void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
 		{
+			((WebClient)sender).Dispose();
+
 			this.BeginInvoke((MethodInvoker)delegate
 			{
 				var downloadInfo = e.UserState as VersionChecker.VersionState;
@@ -1640,6 +1649,8 @@ namespace TwitterInAnApp
 										{
 											continue;
 										}
+
+										Directory.CreateDirectory(Path.GetDirectoryName(entryPath));
 
 										using (var streamWriter = File.Create(entryPath))
 										{

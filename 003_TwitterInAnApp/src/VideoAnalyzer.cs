@@ -19,15 +19,18 @@ namespace TwitterInAnApp
 
         public static void Add(string tweetId, string videoUrl)
         {
-            if (!TrackedVideoUrLs.ContainsKey(tweetId) && !TrackingQueue.ContainsKey(tweetId))
+            lock (TrackedVideoUrLs)
             {
-                if ((videoUrl.Contains("t.co") || videoUrl.Contains(@"vine")) && Configuration.PreParseVideoURLs)
+                if (!TrackedVideoUrLs.ContainsKey(tweetId) && !TrackingQueue.ContainsKey(tweetId))
                 {
-                    TrackingQueue.Add(tweetId, new Browser(videoUrl, tweetId, GetVideoAnalysisResult));
-                }
-                else
-                {
-                    TrackedVideoUrLs.Add(tweetId, videoUrl);
+                    if ((videoUrl.Contains("t.co") || videoUrl.Contains(@"vine")) && Configuration.PreParseVideoURLs)
+                    {
+                        TrackingQueue.Add(tweetId, new Browser(videoUrl, tweetId, GetVideoAnalysisResult));
+                    }
+                    else
+                    {
+                        TrackedVideoUrLs.Add(tweetId, videoUrl);
+                    }
                 }
             }
         }
@@ -38,11 +41,14 @@ namespace TwitterInAnApp
             {
                 VideoAnalysisResult curVideoResult = await VideoHandler.GetVideoUrl(sender);
 
-                if (curVideoResult.SourceWasFound)
+                lock (TrackedVideoUrLs)
                 {
-                    if (!TrackedVideoUrLs.ContainsKey(key))
+                    if (curVideoResult.SourceWasFound)
                     {
-                        TrackedVideoUrLs.Add(key, curVideoResult.VideoUrl);
+                        if (!TrackedVideoUrLs.ContainsKey(key))
+                        {
+                            TrackedVideoUrLs.Add(key, curVideoResult.VideoUrl);
+                        }
                     }
 
                     TrackingQueue.Remove(key);
@@ -52,14 +58,17 @@ namespace TwitterInAnApp
 
         public static void Remove(string tweetId)
         {
-            if (TrackingQueue.ContainsKey(tweetId))
+            lock (TrackedVideoUrLs)
             {
-                TrackingQueue.Remove(tweetId);
-            }
+                if (TrackingQueue.ContainsKey(tweetId))
+                {
+                    TrackingQueue.Remove(tweetId);
+                }
 
-            if (TrackedVideoUrLs.ContainsKey(tweetId))
-            {
-                TrackedVideoUrLs.Remove(tweetId);
+                if (TrackedVideoUrLs.ContainsKey(tweetId))
+                {
+                    TrackedVideoUrLs.Remove(tweetId);
+                }
             }
         }
 

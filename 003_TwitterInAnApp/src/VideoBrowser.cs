@@ -124,12 +124,12 @@ namespace TwitterInAnApp
                     {
                         var curSegment = frameSource.Substring(clipPos, frameSource.IndexOf(",", clipPos + 1) - clipPos);
                         curSegment = curSegment.Substring(curSegment.IndexOf("http"));
-                        var idx = curSegment.IndexOf("?");
+                        var idx = curSegment.IndexOfAny(new[] { '?', '"' });
                         if(idx > -1)
                         {
                             curSegment = curSegment.Substring(0, idx);
-                            videoResult.VideoUrl = curSegment.Replace(@"\", "");
                         }
+                        videoResult.VideoUrl = curSegment.Replace(@"\", "");
                         
                     }
                 }

@@ -71,7 +71,10 @@ namespace TwitterInAnApp
                 VideoAnalyzer.VideoAnalysisResult result = await GetVideoUrl(sender);
                 if (result.SourceWasFound)
                 {
-                    VideoAnalyzer.TrackedVideoUrLs[key] = result.VideoUrl;
+                    lock (VideoAnalyzer.TrackedVideoUrLs)
+                    {
+                        VideoAnalyzer.TrackedVideoUrLs[key] = result.VideoUrl;
+                    }
                     ParameterizedThreadStart param = Owner.ShowVideoPlayer;
                     Owner.BeginInvoke(param, key);
                 }
@@ -135,12 +138,12 @@ namespace TwitterInAnApp
                                 {
                                     string binvideourl = html.Substring(start, html.IndexOf(",", start + 1) - start);
                                     binvideourl = binvideourl.Substring(binvideourl.IndexOf("http"));
-                                    int idx = binvideourl.IndexOf("?");
+                                    int idx = binvideourl.IndexOfAny(new[] { '?', '"' });
                                     if (idx > -1)
                                     {
                                         binvideourl = binvideourl.Substring(0, idx);
-                                        result.VideoUrl = binvideourl.Replace("\\", "");
                                     }
+                                    result.VideoUrl = binvideourl.Replace("\\", "");
                                 }
                             }
                             else if (isOgTag)

@@ -91,7 +91,7 @@ namespace TwitterInAnApp
 			{
 				if (!_closing)
 				{
-					if (mediaPlayer.Ctlcontrols.currentPosition >= mediaPlayer.Ctlcontrols.currentItem.duration - 0.5)
+					if (mediaPlayer.Ctlcontrols.currentItem.duration > 0 && mediaPlayer.Ctlcontrols.currentPosition >= mediaPlayer.Ctlcontrols.currentItem.duration - 0.5)
 					{
 						mediaPlayer.Ctlcontrols.pause();
 						mediaPlayer.Ctlcontrols.currentPosition = 0;
@@ -298,6 +298,11 @@ namespace TwitterInAnApp
 			if (disposing && (components != null))
 			{
 				components.Dispose();
+			}
+			if (disposing)
+			{
+				_playerTimer.Dispose();
+				_animationTimer.Dispose();
 			}
 			base.Dispose(disposing);
 		}
