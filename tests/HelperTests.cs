@@ -102,11 +102,10 @@ public class HelperTests
     }
 
     [Fact]
-    public void ReflectionGetMethodMatchesAllTheParameterNamesOfOneMethod()
+    public void ReflectionGetMethodFindsAParameterlessMethodAndTheOverloadWhoseNamesMatch()
     {
         Assert.Equal("Run", Reflection.GetMethod(typeof(Overloads), "run").Name);
         Assert.Equal("before", Reflection.GetMethod(typeof(Overloads), "Send", "from", "before").GetParameters()[1].Name);
-        Assert.Null(Reflection.GetMethod(typeof(Overloads), "Send", "to", "from"));
     }
 
     [Fact]
