@@ -233,7 +233,7 @@ public class AppTests
             saver.Tick += (sender, e) =>
             {
                 saver.Stop();
-                var options = (Options)TestHost.GetField(form, "_optionsWindows");
+                var options = (Options)TestHost.GetField(form, "_optionsWindow");
                 foreach (string box in new[] { "chkDarkTheme", "chkCloseToTray", "chkEnableObserverMode" })
                 {
                     ((CheckBox)TestHost.GetField(options, box)).Checked = true;

@@ -61,9 +61,9 @@ public class VideoTests
     {
         TestHost.ResetSettings();
         VideoAnalyzer.Add("101", "https://video.twimg.com/direct.mp4");
-        Assert.Equal("https://video.twimg.com/direct.mp4", VideoAnalyzer.TrackedVideoUrLs["101"]);
+        Assert.Equal("https://video.twimg.com/direct.mp4", VideoAnalyzer.TrackedVideoUrls["101"]);
         VideoAnalyzer.Remove("101");
-        Assert.False(VideoAnalyzer.TrackedVideoUrLs.ContainsKey("101"));
+        Assert.False(VideoAnalyzer.TrackedVideoUrls.ContainsKey("101"));
 
         using (var server = new LocalServer())
         {
@@ -73,8 +73,8 @@ public class VideoTests
             try
             {
                 VideoAnalyzer.Add("102", "https://t.co/clip");
-                Assert.True(TestHost.WaitFor(() => VideoAnalyzer.TrackedVideoUrLs.ContainsKey("102")));
-                Assert.Equal("https://video.twimg.com/clip.mp4", VideoAnalyzer.TrackedVideoUrLs["102"]);
+                Assert.True(TestHost.WaitFor(() => VideoAnalyzer.TrackedVideoUrls.ContainsKey("102")));
+                Assert.Equal("https://video.twimg.com/clip.mp4", VideoAnalyzer.TrackedVideoUrls["102"]);
             }
             finally
             {
@@ -97,7 +97,7 @@ public class VideoTests
         })).ToArray();
 
         Assert.True(Task.WaitAll(trackers, 10000));
-        Assert.Equal(keys.Length, keys.Count(VideoAnalyzer.TrackedVideoUrLs.ContainsKey));
+        Assert.Equal(keys.Length, keys.Count(VideoAnalyzer.TrackedVideoUrls.ContainsKey));
         Array.ForEach(keys, VideoAnalyzer.Remove);
     }
 

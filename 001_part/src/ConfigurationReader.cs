@@ -286,7 +286,7 @@ public static class ConfigurationReader
     /// Writes to the same per-user INI file that the getters read; Flush is called straight after
     /// the write, so the value is pushed to the file before this method returns.
     /// </summary>
-    public static void SaveSetting(string sectionName, string settingName, string settinggValue)
+    public static void SaveSetting(string sectionName, string settingName, string settingValue)
     {
       string iniFileName = string.Format(@"{0}\{1}\Settings.INI",
         Environment.GetFolderPath(Environment.SpecialFolder.Personal), _applicationName);
@@ -296,7 +296,7 @@ public static class ConfigurationReader
         System.IO.Directory.CreateDirectory(new FileInfo(iniFileName).Directory.FullName);
       }
       IniFile iniFile = new IniFile(iniFileName);
-      iniFile.WriteString(sectionName, settingName, settinggValue);
+      iniFile.WriteString(sectionName, settingName, settingValue);
       iniFile.Flush();
     }
 

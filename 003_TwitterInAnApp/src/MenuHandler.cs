@@ -204,12 +204,12 @@ namespace TwitterInAnApp
 					var pNode = document.DocumentNode.Descendants("p").FirstOrDefault();
 					if (pNode != null)
 					{
-						var urlNode = pNode.Descendants("a").Where(item => item.Attributes["rel"] != null && item.Attributes["rel"].Value != null && !item.Attributes["rel"].Value.Contains("user") && !item.Attributes["rel"].Value.Contains("hashtag"));
-						if (urlNode.Any())
+						var urlNodes = pNode.Descendants("a").Where(item => item.Attributes["rel"] != null && item.Attributes["rel"].Value != null && !item.Attributes["rel"].Value.Contains("user") && !item.Attributes["rel"].Value.Contains("hashtag"));
+						if (urlNodes.Any())
 						{
 							string toCopy = string.Empty;
 
-							foreach (var urlElement in urlNode)
+							foreach (var urlElement in urlNodes)
 							{
 								toCopy += toCopy.Length > 0 ? "\r\n" : "";
 								toCopy += urlElement.Attributes["href"].Value;

@@ -207,7 +207,7 @@ namespace TwitterInAnApp
                 foreach (HtmlNode article in articles)
                 {
                     HtmlNode timeNode = article.Descendants("time").FirstOrDefault();
-                    bool isRead = article.Attributes["class"] != null &&
+                    bool isUnread = article.Attributes["class"] != null &&
                                   article.Attributes["class"].Value.ToLower().Contains("is-unread");
 
                     string dataKey = article.Attributes["data-key"] != null ? article.Attributes["data-key"].Value : string.Empty;
@@ -244,7 +244,7 @@ namespace TwitterInAnApp
 
                             if (method == Notification.Method.Message)
                             {
-                                if (!isRead && !forTestNotifications)
+                                if (!isUnread && !forTestNotifications)
                                 {
                                     // Don't alert a message notification if it has already been read, unless we are testing
                                     method = Notification.Method.None;
@@ -308,7 +308,7 @@ namespace TwitterInAnApp
             foreach (HtmlNode article in articles)
             {
                 HtmlNode timeNode = article.Descendants("time").FirstOrDefault();
-                bool isRead = article.Attributes["class"] != null &&
+                bool isUnread = article.Attributes["class"] != null &&
                               article.Attributes["class"].Value.ToLower().Contains("is-unread");
 
                 string dataKey = article.Attributes["data-dedupekey"] != null
@@ -342,7 +342,7 @@ namespace TwitterInAnApp
 
                         if (method == Notification.Method.Message)
                         {
-                            if (!isRead && !forTestNotifications)
+                            if (!isUnread && !forTestNotifications)
                             {
                                 // Don't alert a message notification if it has already been read, unless we are testing
                                 method = Notification.Method.None;

@@ -134,12 +134,12 @@ namespace TwitterInAnApp {
                 return;
             }
 
-            Brush BackgroundColor = new SolidBrush(ColorTranslator.FromHtml("#2b7bb9"));
+            Brush BackgroundBrush = new SolidBrush(ColorTranslator.FromHtml("#2b7bb9"));
             var ItemBorder = new Rectangle(0, 0, e.Item.Size.Width - 1, e.Item.Size.Height - 1);
 
-            e.Graphics.FillRectangle(BackgroundColor, ItemBorder);
+            e.Graphics.FillRectangle(BackgroundBrush, ItemBorder);
             e.Graphics.DrawRectangle(Pens.Silver, ItemBorder);
-            BackgroundColor.Dispose();
+            BackgroundBrush.Dispose();
         }
     }
 }

@@ -24,7 +24,7 @@ namespace TwitterInAnApp
 	{
 		#region Fields
 
-		private Options _optionsWindows = null;
+		private Options _optionsWindow = null;
 
 		private MediaPlayer _player = null;
 
@@ -285,15 +285,15 @@ namespace TwitterInAnApp
 
 		private void SetupUI()
 		{
-			var twitterControlParent = _facebookBrowser.Parent;
-			var facebookControlParent = _twitterBrowser.Parent;
+			var facebookControlParent = _facebookBrowser.Parent;
+			var twitterControlParent = _twitterBrowser.Parent;
 
-			if (twitterControlParent is SplitterPanel)
+			if (facebookControlParent is SplitterPanel)
 			{
 				splitterMain.Panel2.Controls.Remove(_facebookBrowser);
 			}
 
-			if (facebookControlParent is SplitterPanel)
+			if (twitterControlParent is SplitterPanel)
 			{
 				splitterMain.Panel1.Controls.Remove(_twitterBrowser);
 			}
@@ -616,12 +616,12 @@ namespace TwitterInAnApp
 
 		private void ShowSettings()
 		{
-			if (_optionsWindows == null)
+			if (_optionsWindow == null)
 			{
-				_optionsWindows = new Options();
+				_optionsWindow = new Options();
 			}
 
-			Theme.ApplyTheme(_optionsWindows);
+			Theme.ApplyTheme(_optionsWindow);
 
 			var originalTargetSite = Configuration.TargetSite;
 			var originalContentSizeSetting = Configuration.AutoSizeToContent;
@@ -632,9 +632,9 @@ namespace TwitterInAnApp
 			var originalRemoveConversationLink = Configuration.RemoveConversationLink;
 			var originalIncludeHashTags = Configuration.IncludeHashTagsInReplies;
 
-			if (!_optionsWindows.Visible)
+			if (!_optionsWindow.Visible)
 			{
-				var dr = _optionsWindows.ShowDialog();
+				var dr = _optionsWindow.ShowDialog();
 
 				if (dr == DialogResult.OK)
 				{
@@ -700,9 +700,9 @@ namespace TwitterInAnApp
 		{
 			if (Configuration.IsMediaPlayerInstalled())
 			{
-				if (VideoAnalyzer.TrackedVideoUrLs.ContainsKey(tweetId.ToString()))
+				if (VideoAnalyzer.TrackedVideoUrls.ContainsKey(tweetId.ToString()))
 				{
-					_videoPlayer.Show(this, VideoAnalyzer.TrackedVideoUrLs[tweetId.ToString()]);
+					_videoPlayer.Show(this, VideoAnalyzer.TrackedVideoUrls[tweetId.ToString()]);
 				}
 			}
 			else
@@ -1058,7 +1058,7 @@ namespace TwitterInAnApp
 
 				string facebookSource = string.Empty;
 
-				bool hasNewToNotifications = false;
+				bool hasNewTwitterNotifications = false;
 
 				bool hasNewFbNotifications = false;
 
@@ -1074,7 +1074,7 @@ namespace TwitterInAnApp
 
 				if (!string.IsNullOrEmpty(homeSource))
 				{
-					hasNewToNotifications = NotificationParser.HasNewTwitterNotifications(homeSource, ref _isStartupCheck, false);
+					hasNewTwitterNotifications = NotificationParser.HasNewTwitterNotifications(homeSource, ref _isStartupCheck, false);
 				}
 
 				if (!string.IsNullOrEmpty(facebookSource))
@@ -1084,7 +1084,7 @@ namespace TwitterInAnApp
 
 				bool isStartupCheck = _isStartupCheck;
 
-				if (hasNewToNotifications || hasNewFbNotifications)
+				if (hasNewTwitterNotifications || hasNewFbNotifications)
 				{
 					if (!Configuration.NotifyWhenFocussed && ApplicationUtility.ApplicationIsActivated() && !isStartupCheck)
 					{
@@ -1306,10 +1306,10 @@ namespace TwitterInAnApp
 
 		private void btnClose_Click(object sender, EventArgs e)
 		{
-			if (_optionsWindows != null)
+			if (_optionsWindow != null)
 			{
-				_optionsWindows.Close();
-				_optionsWindows = null;
+				_optionsWindow.Close();
+				_optionsWindow = null;
 			}
 
 			Close();
@@ -1713,7 +1713,7 @@ namespace TwitterInAnApp
 		}
 	#endregion
 
-		private void toolStripButton1_Click(object sender, EventArgs e)
+		private void btnFacebookDevTools_Click(object sender, EventArgs e)
 		{
 			_facebookBrowser.ShowDevTools();
 		}
@@ -1938,7 +1938,7 @@ namespace TwitterInAnApp
 			resources.ApplyResources(btnFacebookDevTools, "btnFacebookDevTools");
 			btnFacebookDevTools.Name = "btnFacebookDevTools";
 			btnFacebookDevTools.Padding = new Padding(10, 0, 0, 0);
-			btnFacebookDevTools.Click += toolStripButton1_Click;
+			btnFacebookDevTools.Click += btnFacebookDevTools_Click;
 
 			// btnPlugins
 			btnPlugins.Alignment = ToolStripItemAlignment.Right;

@@ -14,7 +14,7 @@ namespace TwitterInAnApp
                 TwitterInjection.InjectConversationLinkRemover(twitterBrowser);
                 TwitterInjection.InjectVideoIntercept(twitterBrowser);
                 TwitterInjection.InjectDOMListener(twitterBrowser);
-                TwitterInjection.InjectReplyHastagTracker(twitterBrowser);
+                TwitterInjection.InjectReplyHashtagTracker(twitterBrowser);
          }
         }
 
@@ -175,7 +175,7 @@ namespace TwitterInAnApp
             }
         }
 
-        private static async void InjectReplyHastagTracker(IWebBrowser twitterBrowser)
+        private static async void InjectReplyHashtagTracker(IWebBrowser twitterBrowser)
         {
             if (Configuration.IncludeHashTagsInReplies == true)
             {

@@ -9,7 +9,7 @@ namespace TwitterInAnApp
     public static class VideoAnalyzer
     {
         private static TwitterInAnApp _ownerForm;
-        public static Dictionary<string, string> TrackedVideoUrLs = new Dictionary<string, string>();
+        public static Dictionary<string, string> TrackedVideoUrls = new Dictionary<string, string>();
         private static readonly Dictionary<string, Browser> TrackingQueue = new Dictionary<string, Browser>();
 
         public static void Initialize(TwitterInAnApp owner)
@@ -19,9 +19,9 @@ namespace TwitterInAnApp
 
         public static void Add(string tweetId, string videoUrl)
         {
-            lock (TrackedVideoUrLs)
+            lock (TrackedVideoUrls)
             {
-                if (!TrackedVideoUrLs.ContainsKey(tweetId) && !TrackingQueue.ContainsKey(tweetId))
+                if (!TrackedVideoUrls.ContainsKey(tweetId) && !TrackingQueue.ContainsKey(tweetId))
                 {
                     if ((videoUrl.Contains("t.co") || videoUrl.Contains(@"vine")) && Configuration.PreParseVideoURLs)
                     {
@@ -29,7 +29,7 @@ namespace TwitterInAnApp
                     }
                     else
                     {
-                        TrackedVideoUrLs.Add(tweetId, videoUrl);
+                        TrackedVideoUrls.Add(tweetId, videoUrl);
                     }
                 }
             }
@@ -41,13 +41,13 @@ namespace TwitterInAnApp
             {
                 VideoAnalysisResult curVideoResult = await VideoHandler.GetVideoUrl(sender);
 
-                lock (TrackedVideoUrLs)
+                lock (TrackedVideoUrls)
                 {
                     if (curVideoResult.SourceWasFound)
                     {
-                        if (!TrackedVideoUrLs.ContainsKey(key))
+                        if (!TrackedVideoUrls.ContainsKey(key))
                         {
-                            TrackedVideoUrLs.Add(key, curVideoResult.VideoUrl);
+                            TrackedVideoUrls.Add(key, curVideoResult.VideoUrl);
                         }
                     }
 
@@ -58,16 +58,16 @@ namespace TwitterInAnApp
 
         public static void Remove(string tweetId)
         {
-            lock (TrackedVideoUrLs)
+            lock (TrackedVideoUrls)
             {
                 if (TrackingQueue.ContainsKey(tweetId))
                 {
                     TrackingQueue.Remove(tweetId);
                 }
 
-                if (TrackedVideoUrLs.ContainsKey(tweetId))
+                if (TrackedVideoUrls.ContainsKey(tweetId))
                 {
-                    TrackedVideoUrLs.Remove(tweetId);
+                    TrackedVideoUrls.Remove(tweetId);
                 }
             }
         }

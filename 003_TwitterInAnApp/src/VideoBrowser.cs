@@ -63,7 +63,7 @@ namespace TwitterInAnApp
         {
             var videoResult = new VideoAnalyzer.VideoAnalysisResult();
             var videoFound = false;
-            var browserDisposed = false;
+            var finished = false;
             var visitedCount = 0;
             var frameSource = string.Empty;
             var isVine = false;
@@ -85,7 +85,7 @@ namespace TwitterInAnApp
                             }
                             else
                             {
-                                browserDisposed = true;
+                                finished = true;
                                 frameSource = string.Empty;
                             }
                         }
@@ -106,14 +106,14 @@ namespace TwitterInAnApp
                         }
                     }
                 }
-                catch (Exception ex) { browserDisposed = true; }
+                catch (Exception ex) { finished = true; }
 
-                if (!videoFound && !browserDisposed)
+                if (!videoFound && !finished)
                     await Task.Delay(250);
 
-                browserDisposed = videoFound || visitedCount > 40;
+                finished = videoFound || visitedCount > 40;
             }
-            while (!browserDisposed);
+            while (!finished);
 
             if (!string.IsNullOrEmpty(frameSource))
             {

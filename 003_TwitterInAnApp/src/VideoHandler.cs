@@ -29,10 +29,10 @@ namespace TwitterInAnApp
 
         public void ShowVideo(object tweetId)
         {
-            if (VideoAnalyzer.TrackedVideoUrLs.ContainsKey(tweetId.ToString()))
+            if (VideoAnalyzer.TrackedVideoUrls.ContainsKey(tweetId.ToString()))
             {
-                if (Configuration.PreParseVideoURLs || (!VideoAnalyzer.TrackedVideoUrLs[tweetId.ToString()].Contains("t.co") &&
-                                                        !VideoAnalyzer.TrackedVideoUrLs[tweetId.ToString()].Contains("vine")))
+                if (Configuration.PreParseVideoURLs || (!VideoAnalyzer.TrackedVideoUrls[tweetId.ToString()].Contains("t.co") &&
+                                                        !VideoAnalyzer.TrackedVideoUrls[tweetId.ToString()].Contains("vine")))
                 {
                     ParameterizedThreadStart param = Owner.ShowVideoPlayer;
                     Owner.BeginInvoke(param, tweetId);
@@ -52,7 +52,7 @@ namespace TwitterInAnApp
 
         private void GetAndDisplayVideo(long tweetId)
         {
-            Browser instance = new Browser(VideoAnalyzer.TrackedVideoUrLs[tweetId.ToString()], tweetId.ToString(), GetVideoAnalysisResult);
+            Browser instance = new Browser(VideoAnalyzer.TrackedVideoUrls[tweetId.ToString()], tweetId.ToString(), GetVideoAnalysisResult);
             instance.OnTimeout += OnBrowserTimeout;
 
             _offScreenBrowsers.Add(instance);
@@ -71,9 +71,9 @@ namespace TwitterInAnApp
                 VideoAnalyzer.VideoAnalysisResult result = await GetVideoUrl(sender);
                 if (result.SourceWasFound)
                 {
-                    lock (VideoAnalyzer.TrackedVideoUrLs)
+                    lock (VideoAnalyzer.TrackedVideoUrls)
                     {
-                        VideoAnalyzer.TrackedVideoUrLs[key] = result.VideoUrl;
+                        VideoAnalyzer.TrackedVideoUrls[key] = result.VideoUrl;
                     }
                     ParameterizedThreadStart param = Owner.ShowVideoPlayer;
                     Owner.BeginInvoke(param, key);
@@ -87,12 +87,12 @@ namespace TwitterInAnApp
             if (browser.IsBrowserInitialized && !browser.IsLoading)
             {
                 bool found = false;
-                bool timedout = false;
+                bool finished = false;
                 string html = string.Empty;
                 int triesCount = 0;
-                bool isVinoSrc = false;
+                bool isVineSrc = false;
                 bool isOgTag = false;
-                while (!found && !timedout)
+                while (!found && !finished)
                 {
                     triesCount++;
                     try
@@ -111,7 +111,7 @@ namespace TwitterInAnApp
                             found = html.IndexOf("video-display") > -1 || html.IndexOf("vine-video-container") > -1;
                             if (found)
                             {
-                                isVinoSrc = browser.Address.ToLower().Contains("vine");
+                                isVineSrc = browser.Address.ToLower().Contains("vine");
                                 isOgTag = html.IndexOf("og:video:url") > -1;
                                 result.SourceWasFound = found;
                                 break;
@@ -120,30 +120,30 @@ namespace TwitterInAnApp
                     }
                     catch (Exception exc)
                     {
-                        timedout = true;
+                        finished = true;
                     }
-                    if (!found && !timedout)
+                    if (!found && !finished)
                     {
                         await Task.Delay(250);
                     }
-                    timedout = found || triesCount > 40;
-                    if (timedout)
+                    finished = found || triesCount > 40;
+                    if (finished)
                     {
                         if (!string.IsNullOrEmpty(html))
                         {
-                            if (isVinoSrc)
+                            if (isVineSrc)
                             {
                                 int start = html.IndexOf("videoUrl");
                                 if (start > -1)
                                 {
-                                    string binvideourl = html.Substring(start, html.IndexOf(",", start + 1) - start);
-                                    binvideourl = binvideourl.Substring(binvideourl.IndexOf("http"));
-                                    int idx = binvideourl.IndexOfAny(new[] { '?', '"' });
+                                    string videoUrl = html.Substring(start, html.IndexOf(",", start + 1) - start);
+                                    videoUrl = videoUrl.Substring(videoUrl.IndexOf("http"));
+                                    int idx = videoUrl.IndexOfAny(new[] { '?', '"' });
                                     if (idx > -1)
                                     {
-                                        binvideourl = binvideourl.Substring(0, idx);
+                                        videoUrl = videoUrl.Substring(0, idx);
                                     }
-                                    result.VideoUrl = binvideourl.Replace("\\", "");
+                                    result.VideoUrl = videoUrl.Replace("\\", "");
                                 }
                             }
                             else if (isOgTag)
