@@ -132,7 +132,6 @@ public static class ConfigurationReader
       // method here.
       string iniFileName = string.Format(@"{0}\{1}\Settings.INI", 
         Environment.GetFolderPath(Environment.SpecialFolder.Personal), _applicationName);
-      string result = string.Empty;
       // The folder is created before IniFile is constructed, so reading never starts without the
       // directory in place.
       if (!System.IO.Directory.Exists(new FileInfo(iniFileName).Directory.FullName))
@@ -290,7 +289,6 @@ public static class ConfigurationReader
     {
       string iniFileName = string.Format(@"{0}\{1}\Settings.INI",
         Environment.GetFolderPath(Environment.SpecialFolder.Personal), _applicationName);
-      string result = string.Empty;
       if (!System.IO.Directory.Exists(new FileInfo(iniFileName).Directory.FullName))
       {
         System.IO.Directory.CreateDirectory(new FileInfo(iniFileName).Directory.FullName);

@@ -139,8 +139,6 @@ namespace TwitterInAnApp
 
       foreach (Control control in parent.Controls)
       {
-        var recurse = scanChildControls;
-
         // Matches exact runtime types only, so a subclass of a listed type is skipped, and an
         // empty type list yields nothing.
         if (controlType.Contains<Type>(control.GetType()))
@@ -150,7 +148,7 @@ namespace TwitterInAnApp
 
         // Descends even through controls that did not match, so a matching button inside an
         // unlisted panel is still found.
-        if (recurse)
+        if (scanChildControls)
         {
           controlList.AddRange(GetControlsRecursive(control, scanChildControls, controlType));
         }

@@ -207,7 +207,6 @@ namespace TwitterInAnApp
 
 		private void ResizeLabels()
 		{
-			var widestLabel = (Forms.GetWidestControl(flowControls, typeof(Label), true) as Label);
 			var controls = Forms.GetControlsRecursive(flowControls, true, typeof(Label)).ToArray();
 
 			foreach (Label control in controls)
@@ -536,7 +535,7 @@ namespace TwitterInAnApp
 
 						string formattedScript = string.Format(script, oldTweetKeysCollection.ToString());
 
-						var response = await browser.GetMainFrame().EvaluateScriptAsync(formattedScript);
+						await browser.GetMainFrame().EvaluateScriptAsync(formattedScript);
 					}				
 				}
 			}

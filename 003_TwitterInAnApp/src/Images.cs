@@ -24,8 +24,8 @@ namespace TwitterInAnApp
       float scaleWidth = 0.0f;
       float scaleHeight = 0.0f;
 
-      scaleWidth = (float)inSize.Width / (float)width;
-      scaleHeight = (float)inSize.Height / (float)height;
+      scaleWidth = (float)inSize.Width / width;
+      scaleHeight = (float)inSize.Height / height;
 
       // Takes the smaller ratio so both sides fit: a 200x100 image into 100x100 gives ratios 0.5
       // and 1.0, so 0.5 and a 100x50 result.
@@ -37,7 +37,7 @@ namespace TwitterInAnApp
       int newWidth = (int)(width * scaleFactor);
       int newHeight = (int)(height * scaleFactor);
 
-      Bitmap newImage = new Bitmap((int)newWidth, (int)newHeight);
+      Bitmap newImage = new Bitmap(newWidth, newHeight);
       Graphics imageRenderer = Graphics.FromImage(newImage);
       imageRenderer.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
       imageRenderer.DrawImage(inImage, 0, 0, newWidth, newHeight);

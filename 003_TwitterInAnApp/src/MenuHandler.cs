@@ -74,8 +74,7 @@ namespace TwitterInAnApp
 					model.AddItem((CefMenuCommand)CopyImage, "Copy Image");
 				}
 
-				string js = string.Empty;
-				js = @"
+				string js = @"
 					(function() 
 					{						
 						return currentMouseTracker;

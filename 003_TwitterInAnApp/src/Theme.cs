@@ -38,12 +38,10 @@ namespace TwitterInAnApp {
             var list = new List<Control>();
 
             foreach (Control child in parent.Controls) {
-                var run = scanChildControls;
-
                 if (controlType.Contains(child.GetType()))
                     list.Add(child);
 
-                if (run)
+                if (scanChildControls)
                     list.AddRange(GetControlsRecursive(child, scanChildControls, controlType));
             }
 

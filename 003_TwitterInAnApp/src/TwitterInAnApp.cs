@@ -448,9 +448,7 @@ namespace TwitterInAnApp
 
 			string script = string.Format("(function() {{ $('head').append('{0}'); return true;}}) ();", cssRef);
 
-			var task = _twitterBrowser.GetMainFrame().EvaluateScriptAsync(script);
-
-			await task;
+			await _twitterBrowser.GetMainFrame().EvaluateScriptAsync(script);
 		}
 
 		private async void SetWindowWidth (object intWidth)
@@ -820,10 +818,7 @@ namespace TwitterInAnApp
 			script += "\r\n";
 			script += "\t\t\t();";
 
-			var task = _twitterBrowser.GetMainFrame().EvaluateScriptAsync(script);
-			await task;
-
-			var response = task.Result;
+			var response = await _twitterBrowser.GetMainFrame().EvaluateScriptAsync(script);
 
 			if (response.Success)
 			{
@@ -875,11 +870,7 @@ namespace TwitterInAnApp
 
 			#endregion
 
-			var task = _twitterBrowser.GetMainFrame().EvaluateScriptAsync(script);
-
-			await task;
-
-			var response = task.Result;
+			var response = await _twitterBrowser.GetMainFrame().EvaluateScriptAsync(script);
 
 			if (response != null && response.Result != null)
 			{
@@ -942,9 +933,7 @@ namespace TwitterInAnApp
 
 			EnableObserverModeBorder();
 
-			var task = _twitterBrowser.GetMainFrame().EvaluateScriptAsync(script);
-
-			await task;
+			await _twitterBrowser.GetMainFrame().EvaluateScriptAsync(script);
 		}
 
 		private void EnableObserverModeBorder()
@@ -1015,9 +1004,7 @@ namespace TwitterInAnApp
 
 			DisableObserverModeBorder();
 
-			var task = _twitterBrowser.GetMainFrame().EvaluateScriptAsync(script);
-
-			await task;
+			await _twitterBrowser.GetMainFrame().EvaluateScriptAsync(script);
 		}
 
 		private async void CheckCSSInjection()
@@ -1045,9 +1032,7 @@ namespace TwitterInAnApp
 			script += "\r\n";
 			script += "\t\t\t";
 
-			var task = _twitterBrowser.GetMainFrame().EvaluateScriptAsync(script);
-
-			await task;
+			await _twitterBrowser.GetMainFrame().EvaluateScriptAsync(script);
 		}
 
 		private async Task UpdateUI()
@@ -1491,9 +1476,7 @@ namespace TwitterInAnApp
 
 		private async void btnTestNotification_Click(object sender, EventArgs e)
 		{
-			var task = _twitterBrowser.GetBrowser().MainFrame.GetSourceAsync();
-
-			string source = await task;
+			string source = await _twitterBrowser.GetBrowser().MainFrame.GetSourceAsync();
 
 			if (!_extendedAlertWindow.IsInitialized)
 			{
@@ -1502,11 +1485,9 @@ namespace TwitterInAnApp
 
 			bool isStartup = false;
 
-			bool hasNew = NotificationParser.HasNewTwitterNotifications(source, ref isStartup, true);
+			NotificationParser.HasNewTwitterNotifications(source, ref isStartup, true);
 
-			var notifications = NotificationParser.Notifications;
-
-			_extendedAlertWindow.Show(this, notifications);
+			_extendedAlertWindow.Show(this, NotificationParser.Notifications);
 		}
 
 		#region New version check
@@ -1656,7 +1637,7 @@ namespace TwitterInAnApp
 										{
 											int size = 2048;
 
-											byte[] data = new byte[2048];
+											byte[] data = new byte[size];
 
 											while (true)
 											{

@@ -106,7 +106,7 @@ namespace TwitterInAnApp
 		protected override void WndProc(ref Message m)
 		{
 			int msg = m.Msg;
-			if (msg == 512)
+			if (msg == WM_MOUSEMOVE)
 			{
 			}
 			base.WndProc(ref m);
